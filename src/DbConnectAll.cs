@@ -29,19 +29,19 @@ namespace ToolLib
 				XmlDocument oXMLDoc = new System.Xml.XmlDocument() ;
 				string sPath = System.AppDomain.CurrentDomain.BaseDirectory ;
 
-				StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml");
-				oXMLDoc.Load( sr );
-				// Closing the reader right after Load releases the file, so a later Save in this
-				// class can overwrite it.
-				sr.Close();
+				// Closing the reader right after Load, also when Load throws, releases the file, so a
+				// later Save in this class can overwrite it.
+				using (StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml")) {
+					oXMLDoc.Load( sr );
+				}
 
 				//from app setting loads db connection and service url infomation
 				XmlNode oRootNode = oXMLDoc["settings"] ;
 
 				foreach(XmlNode oNode in oRootNode ) 
 				{
-					// Every child node must carry a key attribute, or this access throws.
-					if( string.Compare(appSettingName, oNode.Attributes["key"].Value) == 0) 
+					// A child node without a key attribute, such as a comment, is passed over.
+					if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value) == 0) 
 					{
 						// Returns the first match, whereas GetAppSetting keeps scanning and
 						// returns the last.
@@ -62,15 +62,15 @@ namespace ToolLib
 			XmlDocument oXMLDoc = new System.Xml.XmlDocument() ;
 			string sPath = System.AppDomain.CurrentDomain.BaseDirectory ;	// config file path
 
-			StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml");
-			oXMLDoc.Load( sr );
-			sr.Close();
+			using (StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml")) {
+				oXMLDoc.Load( sr );
+			}
 
 			XmlNode oRootNode = oXMLDoc["settings"];
 			//zone that inquires each character string from a Setting node
 			foreach( XmlNode oNode in oRootNode.ChildNodes ) 
 			{
-				if( string.Compare(appSettingName, oNode.Attributes["key"].Value) == 0 ) 
+				if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value) == 0 ) 
 				{
 					// All nodes with a matching key are updated; if none matches, the file is
 					// saved back unchanged.
@@ -96,9 +96,9 @@ namespace ToolLib
 			
 			string sPath = System.AppDomain.CurrentDomain.BaseDirectory ;
 
-			StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml");
-			oXMLDoc.Load( sr );
-			sr.Close();
+			using (StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml")) {
+				oXMLDoc.Load( sr );
+			}
 
 			//XML ROOT Node
 			XmlNode oRootNode = oXMLDoc["settings"];
@@ -107,7 +107,7 @@ namespace ToolLib
 			foreach( XmlNode oNode in oRootNode ) 
 			{
 				// With duplicate keys the last value wins; no match leaves the empty string.
-				if( string.Compare(appSettingName, oNode.Attributes["key"].Value) == 0) returnValue = oNode.Attributes["value"].Value.ToString();
+				if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value) == 0) returnValue = oNode.Attributes["value"].Value.ToString();
 			}
 			return returnValue;
 		} // GetAppSetting(string appSettingName)
@@ -124,9 +124,9 @@ namespace ToolLib
 			XmlDocument oXMLDoc = new System.Xml.XmlDocument() ;
 			string sPath = System.AppDomain.CurrentDomain.BaseDirectory ;	// config file path
 
-			StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml");
-			oXMLDoc.Load( sr );
-			sr.Close();
+			using (StreamReader sr = new StreamReader(sPath + @"\DbConnectAll.xml")) {
+				oXMLDoc.Load( sr );
+			}
 
 			bool isExists = false;
 
@@ -136,7 +136,7 @@ namespace ToolLib
 			{
 				// This only checks whether the key exists; on the update path this loaded document
 				// is discarded.
-				if( string.Compare(appSettingName, oNode.Attributes["key"].Value)  == 0) isExists = true;
+				if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value)  == 0) isExists = true;
 			}
 
 			// if setting already has appsettingsname, update its value instead of adding.

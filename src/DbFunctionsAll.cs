@@ -177,13 +177,15 @@ namespace ToolLib
 		    try {
 			    for (int i = 1; i <= numCol; i++) {
 				    // Matches on the lowercased full type name, so System.Int32 is compared as
-				    // "system.int32". Types with no case here, such as Int64 or Single, fall to
-				    // the default branch and are assigned an empty string.
+				    // "system.int32". Types with no case here fall to the default branch and are
+				    // assigned an empty string.
 				    switch (dcTable[i].DataType.ToString().ToLower()) {
 					    case "system.boolean":
 						    _datarow[i] = 0;
 						    break;
 					    case "system.datetime":
+					    case "system.timespan":
+					    case "system.datetimeoffset":
 						    // Dates and binary columns start as DBNull, not as a value. The other
 						    // types get a zero, false or empty text.
 						    _datarow[i] = DBNull.Value;
@@ -204,6 +206,8 @@ namespace ToolLib
 						    _datarow[i] = "{00000000-0000-0000-0000-000000000000}";
 						    break;
 					    case "system.int16": _datarow[i] = 0; break;
+					    case "system.int64": _datarow[i] = 0; break;
+					    case "system.single": _datarow[i] = 0.00; break;
 					    case "system.byte": _datarow[i] = 0.00; break;
 					    case "system.double": _datarow[i] = 0.00; break;
 					    default:
@@ -337,15 +341,14 @@ namespace ToolLib
 				    // DoInsert can address it by index.
 				    DataRow dr = ((DataRowView)_bs.Current).Row;
 				    int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-				    // AcceptChanges runs before the database call, so from here on the row is
-				    // Unchanged. If the insert then fails, a later cancel has nothing left to
-				    // reject.
-				    _ds.AcceptChanges();
 				    retInt = DoInsert(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity);
+				    // AcceptChanges only runs after the database call has succeeded. If the insert
+				    // fails (0), the row stays Added, so it can be saved again or cancelled.
+				    if (retInt != 0) _ds.AcceptChanges();
 				    // For an identity table retInt is the new key from DoInsert. It is written
 				    // into the column named by _whereField and accepted again, so the form's row
 				    // carries the key the database assigned.
-				    if (_isIdentity) {
+				    if (_isIdentity && retInt != 0) {
 					    _ds.Tables[_tableName].Rows[iNo][_whereField] = retInt;
 					    _ds.AcceptChanges();
 				    }
@@ -353,10 +356,10 @@ namespace ToolLib
 			    else if (_ds.HasChanges(System.Data.DataRowState.Modified)) {
 				    DataRow dr = ((DataRowView)_bs.Current).Row;
 				    int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-				    _ds.AcceptChanges();
-				    // Modified rows are only handled when no row is Added. Because AcceptChanges
-				    // has already run, the WHERE values DoUpdate reads are the edited values.
+				    // Modified rows are only handled when no row is Added. The WHERE values DoUpdate
+				    // reads are the edited values, and a failed update (0) leaves the row Modified.
 				    retInt = DoUpdate(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _whereField);
+				    if (retInt != 0) _ds.AcceptChanges();
 			    }
 			    else {
 				    // A save with no pending changes returns 3, the same code as a cancelled edit.
@@ -391,22 +394,21 @@ namespace ToolLib
                 {
                     DataRow dr = ((DataRowView)_bs.Current).Row;
                     int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-                    _ds.AcceptChanges();
                     retInt = DoInsert(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _databaseParmName);
-                    if (_isIdentity)
+                    if (_isIdentity && retInt != 0)
                     {
                         _ds.Tables[_tableName].Rows[iNo][_whereField] = retInt;
                     }
-                    // Runs after both identity and non-identity inserts. The seven-argument
+                    // Runs after both identity and non-identity inserts that succeeded. The seven-argument
                     // overload only accepts again after it has written a new key.
-                    _ds.AcceptChanges();
+                    if (retInt != 0) _ds.AcceptChanges();
                 }
                 else if (_ds.HasChanges(System.Data.DataRowState.Modified))
                 {
                     DataRow dr = ((DataRowView)_bs.Current).Row;
                     int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-                    _ds.AcceptChanges();
                     retInt = DoUpdate(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _whereField, _databaseParmName);
+                    if (retInt != 0) _ds.AcceptChanges();
                 }
                 else
                 {
@@ -592,6 +594,7 @@ namespace ToolLib
 					    cmdCommand.CommandText = strBuilder.ToString();
 					    cmdCommand.Connection = cnnConnection;
 					    cmdCommand.ExecuteNonQuery();
+					    retInt = 1;
 					    
 				    }
 				    catch (Exception ex) {
@@ -604,7 +607,6 @@ namespace ToolLib
 				    }
 				    finally {
 					    cmdCommand.Dispose();
-					    retInt = 1; ;
 				    }
 			    }
 		    }
@@ -649,6 +651,7 @@ namespace ToolLib
                         cmdCommand.CommandText = strBuilder.ToString();
                         cmdCommand.Connection = cnnConnection;
                         cmdCommand.ExecuteNonQuery();
+                        retInt = 1;
 
                     }
                     catch (Exception ex)
@@ -664,7 +667,6 @@ namespace ToolLib
                     finally
                     {
                         cmdCommand.Dispose();
-                        retInt = 1; ;
                     }
                 }
             }
@@ -707,6 +709,7 @@ namespace ToolLib
 				    cmdCommand.CommandText = strBuilder.ToString();
 				    cmdCommand.Connection = cnnConnection;
 				    cmdCommand.ExecuteNonQuery();
+				    retInt = 1;
 				    
 			    }
 			    catch (Exception ex) {
@@ -719,7 +722,6 @@ namespace ToolLib
 			    }
 			    finally {
 				    cmdCommand.Dispose();
-				    retInt = 1; 
 			    }
 		    }
 		    return retInt;
@@ -753,6 +755,7 @@ namespace ToolLib
                     cmdCommand.CommandText = strBuilder.ToString();
                     cmdCommand.Connection = cnnConnection;
                     cmdCommand.ExecuteNonQuery();
+                    retInt = 1;
 
                 }
                 catch (Exception ex)
@@ -768,7 +771,6 @@ namespace ToolLib
                 finally
                 {
                     cmdCommand.Dispose();
-                    retInt = 1;
                 }
             }
             return retInt;
@@ -790,6 +792,7 @@ namespace ToolLib
 				    cmdCommand.CommandText = strBuilder.ToString();
 				    cmdCommand.Connection = cnnConnection;
 				    cmdCommand.ExecuteNonQuery();
+				    retInt = 1;
 				    
 			    }
 			    catch (Exception ex) {
@@ -802,7 +805,6 @@ namespace ToolLib
 			    }
 			    finally {
 				    cmdCommand.Dispose();
-				    retInt = 1;
 			    }
 		    }
 		     
@@ -828,6 +830,7 @@ namespace ToolLib
                     cmdCommand.CommandText = strBuilder.ToString();
                     cmdCommand.Connection = cnnConnection;
                     cmdCommand.ExecuteNonQuery();
+                    retInt = 1;
 
                 }
                 catch (Exception ex)
@@ -843,7 +846,6 @@ namespace ToolLib
                 finally
                 {
                     cmdCommand.Dispose();
-                    retInt = 1;
                 }
             }
 
@@ -866,6 +868,7 @@ namespace ToolLib
 				    cmdCommand.CommandText = strBuilder.ToString();
 				    cmdCommand.Connection = cnnConnection;
 				    cmdCommand.ExecuteNonQuery();
+				    retInt = 1; // Må ej afvises hvis den ikke findes
 				    
 			    }
 			    catch (Exception ex) {
@@ -878,7 +881,6 @@ namespace ToolLib
 			    }
 			    finally {
 				    cmdCommand.Dispose();
-				    retInt = 1; // Må ej afvises hvis den ikke findes
 			    }
 		    }
 		    return retInt;
@@ -901,6 +903,7 @@ namespace ToolLib
                     cmdCommand.CommandText = strBuilder.ToString();
                     cmdCommand.Connection = cnnConnection;
                     cmdCommand.ExecuteNonQuery();
+                    retInt = 1; // Må ej afvises hvis den ikke findes
 
                 }
                 catch (Exception ex)
@@ -916,7 +919,6 @@ namespace ToolLib
                 finally
                 {
                     cmdCommand.Dispose();
-                    retInt = 1; // Må ej afvises hvis den ikke findes
                 }
             }
             return retInt;
@@ -946,18 +948,17 @@ namespace ToolLib
 				 if (_ds.HasChanges(System.Data.DataRowState.Added)) {
 					 DataRow dr = ((DataRowView)_bs.Current).Row;
 					 int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-					 _ds.AcceptChanges();
 					 retInt = DoInsert_WOC(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _sqlConnection);
-					 if (_isIdentity) {
+					 if (_isIdentity && retInt != 0) {
 						 _ds.Tables[_tableName].Rows[iNo][_whereField] = retInt;
 					 }
-					 _ds.AcceptChanges();
+					 if (retInt != 0) _ds.AcceptChanges();
 				 }
 				 else if (_ds.HasChanges(System.Data.DataRowState.Modified)) {
 					 DataRow dr = ((DataRowView)_bs.Current).Row;
 					 int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-					 _ds.AcceptChanges();
 					 retInt = DoUpdate_WOC(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _whereField, _sqlConnection);
+					 if (retInt != 0) _ds.AcceptChanges();
 				 }
 				 else {
 					 retInt = 3;
@@ -1063,6 +1064,7 @@ namespace ToolLib
                          cmdCommand.CommandText = strBuilder.ToString();
                          cmdCommand.Connection = _sqlConnection;
                          cmdCommand.ExecuteNonQuery();
+                         retInt = 1;
                      }
                      else
                      {
@@ -1081,9 +1083,6 @@ namespace ToolLib
                          MessageBox.Show("(DoUpdate_WOC) Error in update of table " + ex.Message);
                      }
                  }
-				 finally {
-					 retInt = 1; ;
-				 }
 			 }
 			 else {
 				 retInt = 0;
@@ -1117,6 +1116,7 @@ namespace ToolLib
                      cmdCommand.CommandText = strBuilder.ToString();
                      cmdCommand.Connection = _sqlConnection;
                      cmdCommand.ExecuteNonQuery();
+                     retInt = 1;
                  }
                  else
                  {
@@ -1137,7 +1137,6 @@ namespace ToolLib
              }
 			 finally {
 				 cmdCommand.Dispose();
-				 retInt = 1; 
 			 }
 			 return retInt;
 		 }
@@ -1171,6 +1170,7 @@ namespace ToolLib
                          cmdCommand.CommandText = strBuilder.ToString();
                          cmdCommand.Connection = _sqlConnection;
                          cmdCommand.ExecuteNonQuery();
+                         retInt = 1;
                      }
                      else
                      {
@@ -1189,9 +1189,6 @@ namespace ToolLib
                          MessageBox.Show("(DoUpdate_DataRow) Error in update of table " + ex.Message);
                      }
                  }
-				 finally {
-					 retInt = 1; ;
-				 }
 			 }
 			 else {
 				 retInt = 0;
@@ -1208,8 +1205,8 @@ namespace ToolLib
 		 {
 			 // Follows the same flow and return codes as DoInsertUpdateCancel, with the insert or
 			 // update enlisted in _sqlTransaction on _sqlConnection. This method never commits or
-			 // rolls back that transaction, but it accepts the DataSet changes before the
-			 // statement runs.
+			 // rolls back that transaction, but it accepts the DataSet changes once the statement
+			 // has succeeded.
 			 int retInt = 0;
 			 _bs.EndEdit();
 			 if (_toDo.ToLower() == "cancel") {
@@ -1226,9 +1223,9 @@ namespace ToolLib
 				 if (_ds.HasChanges(System.Data.DataRowState.Added)) {
 					 DataRow dr = ((DataRowView)_bs.Current).Row;
 					 int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-					 _ds.AcceptChanges();
 					 retInt = DoInsertTA(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _sqlConnection, _sqlTransaction);
-					 if (_isIdentity) {
+					 if (retInt != 0) _ds.AcceptChanges();
+					 if (_isIdentity && retInt != 0) {
 						 _ds.Tables[_tableName].Rows[iNo][_whereField] = retInt;
 						 _ds.AcceptChanges();
 					 }
@@ -1236,8 +1233,8 @@ namespace ToolLib
 				 else if (_ds.HasChanges(System.Data.DataRowState.Modified)) {
 					 DataRow dr = ((DataRowView)_bs.Current).Row;
 					 int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-					 _ds.AcceptChanges();
 					 retInt = DoUpdateTA(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _whereField, _sqlConnection, _sqlTransaction);
+					 if (retInt != 0) _ds.AcceptChanges();
 				 }
 				 else {
 					 retInt = 3;
@@ -1273,20 +1270,19 @@ namespace ToolLib
                 {
                     DataRow dr = ((DataRowView)_bs.Current).Row;
                     int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-                    _ds.AcceptChanges();
                     retInt = DoInsertTA(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _databaseParmName, _sqlConnection);
-                    if (_isIdentity)
+                    if (_isIdentity && retInt != 0)
                     {
                         _ds.Tables[_tableName].Rows[iNo][_whereField] = retInt;
                     }
-                    _ds.AcceptChanges();
+                    if (retInt != 0) _ds.AcceptChanges();
                 }
                 else if (_ds.HasChanges(System.Data.DataRowState.Modified))
                 {
                     DataRow dr = ((DataRowView)_bs.Current).Row;
                     int iNo = _ds.Tables[_tableName].Rows.IndexOf(dr);
-                    _ds.AcceptChanges();
                     retInt = DoUpdateTA(_ds.Tables[_tableName], iNo, _fromFieldNo, _isIdentity, _whereField, _databaseParmName, _sqlConnection);
+                    if (retInt != 0) _ds.AcceptChanges();
                 }
                 else
                 {
@@ -1299,9 +1295,9 @@ namespace ToolLib
         // WitOut Transaction!!!
         public static int DoInsertTA(DataTable _dtToDB, int _noRow, int _fromFieldNo, bool _isIdentity, SqlConnection _sqlConnection, SqlTransaction _sqlTransaction)
 		 {
-			 // Uses StringBuildWitOutTRANSACTION and appends no SCOPE_IDENTITY query. So for
-			 // identity and non-identity tables alike, the result is 1 once the insert has run and
-			 // 0 on failure, and no key is read back.
+			 // Uses StringBuildWitOutTRANSACTION, so the insert stays in the caller's transaction.
+			 // For identity tables a SCOPE_IDENTITY query reads the new key back and it is the
+			 // result; otherwise the result is 1 once the insert has run. Failure gives 0.
 			 int retInt = 0;
 			 SqlCommand cmdCommand = new SqlCommand();
 			 StringBuilder strBuilder = new StringBuilder();
@@ -1310,6 +1306,7 @@ namespace ToolLib
 				 // builders run.
 				 _fromFieldNo = (_fromFieldNo == 0 ? 1 : _fromFieldNo);
 				 strBuilder = DatabaseAll.StringBuildWitOutTRANSACTION(_dtToDB, "INSERT", _fromFieldNo, _isIdentity);
+				 strBuilder.Append(";\nSELECT CAST(SCOPE_IDENTITY() AS INT);\n");
 				 cmdCommand = DatabaseAll.ParametreBuild(_dtToDB, _noRow, _fromFieldNo, _isIdentity);
 			 }
 			 else if (!_isIdentity) {
@@ -1328,8 +1325,7 @@ namespace ToolLib
                      cmdCommand.Transaction = _sqlTransaction;
                      if (_isIdentity)
                      {
-                         cmdCommand.ExecuteNonQuery();
-                         retInt = 1;
+                         retInt = (int)cmdCommand.ExecuteScalar();
                      }
                      else if (!_isIdentity)
                      {
@@ -1446,6 +1442,7 @@ namespace ToolLib
                              cmdCommand.Transaction = _sqlTransaction;
                              cmdCommand.Connection = _sqlConnection;
                              cmdCommand.ExecuteNonQuery();
+                             retInt = 1;
                          }
                          else
                          {
@@ -1461,9 +1458,6 @@ namespace ToolLib
 					    if (!supresserrormessages) {
 						    MessageBox.Show("(DoUpdateTA 01) Error in update of table " + ex.Message);
 					    }
-				    }
-				    finally {
-					    retInt = 1; ;
 				    }
 			 }
 			 else {
@@ -1504,6 +1498,7 @@ namespace ToolLib
                         cmdCommand.CommandText = strBuilder.ToString();
                         cmdCommand.Connection = _sqlConnection;
                         cmdCommand.ExecuteNonQuery();
+                        retInt = 1;
                     }
                     else
                     {
@@ -1521,10 +1516,6 @@ namespace ToolLib
                     {
                         MessageBox.Show("(DoUpdateTA 02) Error in update of table " + ex.Message);
                     }
-                }
-                finally
-                {
-                    retInt = 1; ;
                 }
             }
             else
@@ -1561,6 +1552,7 @@ namespace ToolLib
 					    cmdCommand.CommandText = strBuilder.ToString();
 					    cmdCommand.Connection = _sqlConnection;
 					    cmdCommand.ExecuteNonQuery();
+					    retInt = 1;
 					    
 				    }
 				    catch (Exception ex) {
@@ -1570,9 +1562,6 @@ namespace ToolLib
 					    if (!supresserrormessages) {
 						    MessageBox.Show("Error i sletning af tables " + ex.Message);
 					    }
-				    }
-				    finally {
-					    retInt = 1; 
 				    }
 			 return retInt;
 		 }
@@ -1603,6 +1592,7 @@ namespace ToolLib
                 cmdCommand.Connection = _sqlConnection;
                 cmdCommand.Transaction = _sqlTransaction;
                 cmdCommand.ExecuteNonQuery();
+                retInt = 1;
 
             }
             catch (Exception ex)
@@ -1614,10 +1604,6 @@ namespace ToolLib
                 {
                     MessageBox.Show("Error i sletning af tables " + ex.Message);
                 }
-            }
-            finally
-            {
-                retInt = 1;
             }
             return retInt;
         }
@@ -1647,6 +1633,7 @@ namespace ToolLib
                 cmdCommand.CommandText = strBuilder.ToString();
                 cmdCommand.Connection = _sqlConnection;
                 cmdCommand.ExecuteNonQuery();
+                retInt = 1;
 
             }
             catch (Exception ex)
@@ -1658,10 +1645,6 @@ namespace ToolLib
                 {
                     MessageBox.Show("Error i sletning af tables " + ex.Message);
                 }
-            }
-            finally
-            {
-                retInt = 1;
             }
             return retInt;
         }
@@ -1680,6 +1663,7 @@ namespace ToolLib
 						    cmdCommand.CommandText = strBuilder.ToString();
 						    cmdCommand.Connection = _sqlConnection;
 						    cmdCommand.ExecuteNonQuery();
+						    retInt = 1;
 					    
 				    }
 				    catch (Exception ex) {
@@ -1689,9 +1673,6 @@ namespace ToolLib
 					    if (!supresserrormessages) {
 						    MessageBox.Show("Error i sletning af tables " + ex.Message);
 					    }
-				    }
-				    finally {
-					    retInt = 1;
 				    }
 			 return retInt;
 		 }
@@ -1710,6 +1691,7 @@ namespace ToolLib
                 cmdCommand.CommandText = strBuilder.ToString();
                 cmdCommand.Connection = _sqlConnection;
                 cmdCommand.ExecuteNonQuery();
+                retInt = 1;
 
             }
             catch (Exception ex)
@@ -1721,10 +1703,6 @@ namespace ToolLib
                 {
                     MessageBox.Show("Error i sletning af tables " + ex.Message);
                 }
-            }
-            finally
-            {
-                retInt = 1;
             }
             return retInt;
         }
@@ -1743,6 +1721,7 @@ namespace ToolLib
 						    cmdCommand.CommandText = strBuilder.ToString();
 						    cmdCommand.Connection = _sqlConnection;
 						    cmdCommand.ExecuteNonQuery();
+						    retInt = 1;
 					    
 				}
 				catch (Exception ex) {
@@ -1752,9 +1731,6 @@ namespace ToolLib
 					if (!supresserrormessages) {
 						MessageBox.Show("Error i sletning af tables " + ex.Message);
 					}
-				}
-				finally {
-					retInt = 1; 
 				}
 			 return retInt;
 		 }
@@ -1773,6 +1749,7 @@ namespace ToolLib
                 cmdCommand.CommandText = strBuilder.ToString();
                 cmdCommand.Connection = _sqlConnection;
                 cmdCommand.ExecuteNonQuery();
+                retInt = 1;
 
             }
             catch (Exception ex)
@@ -1784,10 +1761,6 @@ namespace ToolLib
                 {
                     MessageBox.Show("Error i sletning af tables " + ex.Message);
                 }
-            }
-            finally
-            {
-                retInt = 1;
             }
             return retInt;
         }

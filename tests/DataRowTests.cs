@@ -66,14 +66,17 @@ namespace ToolLib.Tests
 		{
 			DataTable dt = new DataTable();
 			dt.Columns.Add("Id", typeof(int));
+			dt.Columns.Add("L", typeof(long));
+			dt.Columns.Add("F", typeof(float));
+			dt.Columns.Add("Tm", typeof(TimeSpan));
 			dt.Columns.Add("N", typeof(int));
 			dt.Columns.Add("S", typeof(string));
 			dt.Columns.Add("D", typeof(decimal));
 			dt.Columns.Add("T", typeof(DateTime));
 			dt.Columns.Add("B", typeof(bool));
-			DataRow row = dt.Rows.Add(9, 4, "x", 1.5m, DateTime.Now, true);
+			DataRow row = dt.Rows.Add(9, 8L, 2.5f, TimeSpan.FromHours(1), 4, "x", 1.5m, DateTime.Now, true);
 			Assert.Same(row, DbFunctionsAll.InitRecord(dt, row));
-			Assert.Equal(new object[] { 9, 0, "", 0m, DBNull.Value, false }, row.ItemArray);
+			Assert.Equal(new object[] { 9, 0L, 0f, DBNull.Value, 0, "", 0m, DBNull.Value, false }, row.ItemArray);
 		}
 
 		[Fact]

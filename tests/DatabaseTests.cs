@@ -1,7 +1,8 @@
 /*
  * Jobs 8-14, and DatabaseAll's text and parameters: rows written through DbFunctionsAll to the SQL
  * Server stand-in and read back from it; on the library's own connection, on the caller's open
- * connection, and in the caller's transaction; and a refused statement logged.
+ * connection, and in the caller's transaction; a refused statement returns 0 and is logged, and a
+ * refused form save keeps its row to save again or cancel.
  */
 using System;
 using System.Data;
@@ -167,7 +168,9 @@ namespace ToolLib.Tests
 				dt.Rows.Add(DBNull.Value, "b", 1);
 				Assert.Equal(0, DbFunctionsAll.DoInsert_WOC(dt, 1, 0, true, cnn));
 				dt.Rows[0]["Name"] = "changed";
-				DbFunctionsAll.DoUpdate_WOC(dt, 0, 0, true, "Id", cnn);
+				Assert.Equal(0, DbFunctionsAll.DoUpdate_WOC(dt, 0, 0, true, "Id", cnn));
+				Assert.Equal(0, DbFunctionsAll.DoUpdate_DataRow(dt.Rows[0], 0, true, "Id", cnn));
+				Assert.Equal(0, DbFunctionsAll.DoDelete_WOC(dt, 0, "Id", cnn));
 			}
 			Assert.Contains("SQLconnection not open!", TestSupport.ReadLog().Substring(before));
 			Assert.Equal("a", Value(dt, "Name", "[Id]=1"));
@@ -183,7 +186,8 @@ namespace ToolLib.Tests
 				cnn.Open();
 				SqlTransaction tran = cnn.BeginTransaction();
 				AddNew(bs, dt, "committed");
-				Assert.Equal(1, DbFunctionsAll.DoInsertUpdateCancelTA("save", bs, dt.DataSet, dt.TableName, 0, true, "Id", cnn, tran));
+				Assert.Equal(3, DbFunctionsAll.DoInsertUpdateCancelTA("save", bs, dt.DataSet, dt.TableName, 0, true, "Id", cnn, tran));
+				Assert.Equal(3, dt.Rows[2]["Id"]);
 				dt.Rows[0]["Name"] = "a2";
 				Assert.Equal(1, DbFunctionsAll.DoUpdateTA(dt, 0, 0, true, "Id", cnn, tran));
 				Assert.Equal(1, DbFunctionsAll.DoDeleteTA(dt, 1, "Id", cnn, tran));
@@ -191,7 +195,7 @@ namespace ToolLib.Tests
 
 				tran = cnn.BeginTransaction();
 				dt.Rows.Add(DBNull.Value, "rolled back", 1);
-				Assert.Equal(1, DbFunctionsAll.DoInsertTA(dt, 3, 0, true, cnn, tran));
+				Assert.Equal(4, DbFunctionsAll.DoInsertTA(dt, 3, 0, true, cnn, tran));
 				dt.Rows[0]["Name"] = "rolled back";
 				Assert.Equal(1, DbFunctionsAll.DoUpdateTA(dt, 0, 0, true, "Id", cnn, tran));
 				tran.Rollback();
@@ -236,6 +240,35 @@ namespace ToolLib.Tests
 			int before = TestSupport.ReadLog().Length;
 			Assert.Equal(0, DbFunctionsAll.DoInsert(dt, 0, 0, true));
 			Assert.Contains("ToolLib:DbFuncfionsAll:DoInsert: ", TestSupport.ReadLog().Substring(before));
+			Assert.Equal(0, DbFunctionsAll.DoUpdate(dt, 0, 0, true, "Id"));
+			Assert.Equal(0, DbFunctionsAll.DoUpdate(dt, 0, 0, true, "Id", "DbConnect"));
+			Assert.Equal(0, DbFunctionsAll.DoDelete(dt, 0, "Id"));
+			Assert.Equal(0, DbFunctionsAll.DoDelete(dt, 0, "Id", "Name", "Qty"));
+			using (SqlConnection cnn = new SqlConnection(TestSupport.Connect)) {
+				cnn.Open();
+				Assert.Equal(0, DbFunctionsAll.DoUpdateTA(dt, 0, 0, true, "Id", "DbConnect", cnn));
+				SqlTransaction tran = cnn.BeginTransaction();
+				Assert.Equal(0, DbFunctionsAll.DoUpdateTA(dt, 0, 0, true, "Id", cnn, tran));
+				Assert.Equal(0, DbFunctionsAll.DoDeleteTA(dt, 0, "Id", cnn, tran));
+				tran.Rollback();
+			}
+		}
+
+		[Fact]
+		public void RefusedFormSaveKeepsTheRowToSaveAgainOrCancel()
+		{
+			DataTable dt = TestSupport.Table(identityColumns, "([Name]) VALUES ('a')");
+			dt.TableName = "NoSuchTable";
+			BindingSource bs = new BindingSource(dt.DataSet, dt.TableName);
+			((DataRowView)bs.Current)["Name"] = "edited";
+			Assert.Equal(0, DbFunctionsAll.DoInsertUpdateCancel("save", bs, dt.DataSet, dt.TableName, 0, true, "Id"));
+			Assert.Equal(DataRowState.Modified, dt.Rows[0].RowState);
+			Assert.Equal(3, DbFunctionsAll.DoInsertUpdateCancel("cancel", bs, dt.DataSet, dt.TableName, 0, true, "Id"));
+			AddNew(bs, dt, "new");
+			Assert.Equal(0, DbFunctionsAll.DoInsertUpdateCancel("save", bs, dt.DataSet, dt.TableName, 0, true, "Id"));
+			Assert.Equal(DataRowState.Added, dt.Rows[1].RowState);
+			Assert.Equal(4, DbFunctionsAll.DoInsertUpdateCancel("cancel", bs, dt.DataSet, dt.TableName, 0, true, "Id"));
+			Assert.Equal(1, dt.Rows.Count);
 		}
 	}
 }
