@@ -82,7 +82,7 @@ namespace ToolLib
 			    // Unboxes as Int16 and then widens to int, so only smallint-style columns give
 			    // their value. An Int32 column holding 5 fails the cast and yields 0 through the
 			    // catch, as do a missing column and DBNull.
-			    if (row.Table.Columns.Contains(fieldName) && !DBNull.Value.Equals(row[fieldName])) return Convert.ToInt32((Int16)row[fieldName]);
+			    if (row.Table.Columns.Contains(fieldName) && !DBNull.Value.Equals(row[fieldName])) return (Int16)row[fieldName];
 			    return 0;
 		    }
 		    catch {
@@ -117,7 +117,7 @@ namespace ToolLib
 			    return 0.00m;
 		    }
 		    catch {
-			    return Convert.ToDecimal(BlankCurrenCyFieldValue(row, fieldName));
+			    return BlankCurrenCyFieldValue(row, fieldName);
 		    }
 	    }
 	    //*****************************************************************************************************
@@ -173,7 +173,6 @@ namespace ToolLib
 		    // Inclusive upper bound of the loop. With 5 columns, numCol is 4 and columns 1 to 4
 		    // are filled. A one-column table gives 0, and the loop body never runs.
 		    int numCol = PcTable.Columns.Count - 1;
-		    StringBuilder feltNavn = new StringBuilder();
 		    try {
 			    for (int i = 1; i <= numCol; i++) {
 				    // Matches on the lowercased full type name, so System.Int32 is compared as
@@ -243,9 +242,6 @@ namespace ToolLib
 	    {
 		    try {
 			    foreach (DataRow dtRow in _dtSource.Rows) {
-				    // IndexOf gives the position of dtRow itself, so Rows[iNoS] below refers to
-				    // the same source row.
-				    int iNoS = _dtSource.Rows.IndexOf(dtRow);
 				    DataRow[] rows;
 				    // Builds a filter such as "Id='7'" from the key column's text. Every
 				    // destination row that matches is overwritten, and source rows with no match
@@ -255,11 +251,10 @@ namespace ToolLib
 				    rows = _dtDest.Select(_indexSelectCol + "='" + dtRow[_indexSelectCol].ToString() + "'");
 
 				    foreach (DataRow row in rows) {
-					    int iNo = _dtDest.Rows.IndexOf(row);
 					    // Copies the whole ItemArray by position, so both tables need the same
 					    // columns in the same order. A wrong count or a type that won't convert
 					    // throws, and the catch below handles it.
-					    _dtDest.Rows[iNo].ItemArray = _dtSource.Rows[iNoS].ItemArray;
+					    row.ItemArray = dtRow.ItemArray;
 				    }
 			    }
 			    // Marks every destination row Unchanged, so the merged values no longer count as
@@ -640,7 +635,7 @@ namespace ToolLib
                 {
                     for (int i = 1; i <= strWhereFieldCol.Length - 1; i++)
                     {
-                        strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]])); ;
+                        strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]]));
                     }
                 }
                 using (SqlConnection cnnConnection = new SqlConnection(DatabaseAll.GetConnectionString(_databaseParmName)))
@@ -1054,7 +1049,7 @@ namespace ToolLib
 				 strBuilder.Append("WHERE [" + strWhereFieldCol[0] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[0]]));
 				 if (strWhereFieldCol.Length > 1) {
 					 for (int i = 1; i <= strWhereFieldCol.Length - 1; i++) {
-						 strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]])); ;
+						 strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]]));
 					 }
 				 }
                  try
@@ -1488,7 +1483,7 @@ namespace ToolLib
                 {
                     for (int i = 1; i <= strWhereFieldCol.Length - 1; i++)
                     {
-                        strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]])); ;
+                        strBuilder.Append(" AND [" + strWhereFieldCol[i] + "]=" + AddWhereParm(cmdCommand, _dtToDB.Rows[_noRow][strWhereFieldCol[i]]));
                     }
                 }
                 try
