@@ -985,9 +985,9 @@ namespace ToolLib
 			 }
              try
              {
-                 // State is compared by its enum name, so only a connection whose state reads
-                 // exactly "Open" passes. Any other state takes the logging branch.
-                 if (_sqlConnection.State.ToString() == "Open")
+                 // Only a connection whose state is exactly Open passes. Any other state takes the
+                 // logging branch.
+                 if (_sqlConnection.State == ConnectionState.Open)
                  {
                      cmdCommand.CommandText = strBuilder.ToString();
                      cmdCommand.Connection = _sqlConnection;
@@ -1054,7 +1054,7 @@ namespace ToolLib
 				 }
                  try
                  {
-                     if (_sqlConnection.State.ToString() == "Open")
+                     if (_sqlConnection.State == ConnectionState.Open)
                      {
                          cmdCommand.CommandText = strBuilder.ToString();
                          cmdCommand.Connection = _sqlConnection;
@@ -1106,7 +1106,7 @@ namespace ToolLib
 			 }
              try
              {
-                 if (_sqlConnection.State.ToString() == "Open")
+                 if (_sqlConnection.State == ConnectionState.Open)
                  {
                      cmdCommand.CommandText = strBuilder.ToString();
                      cmdCommand.Connection = _sqlConnection;
@@ -1160,7 +1160,7 @@ namespace ToolLib
 				 }
                  try
                  {
-                     if (_sqlConnection.State.ToString() == "Open")
+                     if (_sqlConnection.State == ConnectionState.Open)
                      {
                          cmdCommand.CommandText = strBuilder.ToString();
                          cmdCommand.Connection = _sqlConnection;
@@ -1310,7 +1310,7 @@ namespace ToolLib
 			 }
              try
              {
-                 if (_sqlConnection.State.ToString() == "Open")
+                 if (_sqlConnection.State == ConnectionState.Open)
                  {
                      cmdCommand.CommandText = strBuilder.ToString();
                      cmdCommand.Connection = _sqlConnection;
@@ -1375,7 +1375,7 @@ namespace ToolLib
             }
             try
             {
-                if (_sqlConnection.State.ToString() == "Open")
+                if (_sqlConnection.State == ConnectionState.Open)
                 {
                     cmdCommand.CommandText = strBuilder.ToString();
                     cmdCommand.Connection = _sqlConnection;
@@ -1431,7 +1431,7 @@ namespace ToolLib
                     }
 				 }
 				     try {
-                         if (_sqlConnection.State.ToString() == "Open")
+                         if (_sqlConnection.State == ConnectionState.Open)
                          {
                              cmdCommand.CommandText = strBuilder.ToString();
                              cmdCommand.Transaction = _sqlTransaction;
@@ -1488,7 +1488,7 @@ namespace ToolLib
                 }
                 try
                 {
-                    if (_sqlConnection.State.ToString() == "Open")
+                    if (_sqlConnection.State == ConnectionState.Open)
                     {
                         cmdCommand.CommandText = strBuilder.ToString();
                         cmdCommand.Connection = _sqlConnection;
