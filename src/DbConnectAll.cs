@@ -107,7 +107,7 @@ namespace ToolLib
 			foreach( XmlNode oNode in oRootNode ) 
 			{
 				// With duplicate keys the last value wins; no match leaves the empty string.
-				if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value) == 0) returnValue = oNode.Attributes["value"].Value.ToString();
+				if( string.Compare(appSettingName, oNode.Attributes?["key"]?.Value) == 0) returnValue = oNode.Attributes["value"].Value;
 			}
 			return returnValue;
 		} // GetAppSetting(string appSettingName)
